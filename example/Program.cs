@@ -8,7 +8,8 @@ namespace Comet2
     {
         static void Main(string[] args)
         {
-            if (C2Asm(args[0]) != Normal || !IsValidStartLabel())
+            C2Asm(args[0]);
+            if (!IsValidStartLabel())
             {
                 Console.WriteLine(args[0] + " can't be assembled");
                 return;

@@ -79,7 +79,7 @@ namespace Comet2
         /// not reach the native side intact.
         /// </summary>
         [DllImport("comet2.dll", EntryPoint = "?c2asm@@YAXPBD@Z", CharSet = CharSet.Ansi)]
-        public static extern int C2Asm(string filename);
+        public static extern void C2Asm(string filename);
 
         [DllImport("comet2.dll", EntryPoint = "?disasm@@YAHH@Z")]
         public static extern int DisAsm(int line);

@@ -77,13 +77,14 @@ int simone(void) __asm__("?simone@@YAHXZ")
     return Normal;
 }
 
-int c2asm(const char *f) __asm__("?c2asm@@YAXPBD@Z")
+void c2asm(const char *f) __asm__("?c2asm@@YAXPBD@Z")
 {
     FILE *fp = fopen(f, "r");
     char b[256];
     int a, m, ok = 1;
+    defaddr = -1;
     if (!fp)
-        return Illegal;
+        return;
     nlab = defaddr = 0;
     for (int pass = 0; pass < 2 && ok; pass++)
         for (rewind(fp), a = 0; ok && fgets(b, sizeof b, fp);)
@@ -116,7 +117,7 @@ int c2asm(const char *f) __asm__("?c2asm@@YAXPBD@Z")
                 a += atoi(x);
         }
     fclose(fp);
-    return ok ? Normal : Illegal;
+    defaddr = ok ? defaddr : -1;
 }
 
 int disasm(int a) __asm__("?disasm@@YAHH@Z")

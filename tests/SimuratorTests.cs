@@ -6,11 +6,12 @@ using static System.Runtime.InteropServices.Marshal;
 // One class, as the tests share the native state.
 public class SimuratorTests
 {
-    static int Assemble(string source)
+    static bool Assemble(string source)
     {
         string path = Path.GetTempPath() + "test.cas";
         File.WriteAllText(path, source);
-        return C2Asm(path);
+        C2Asm(path);
+        return IsValidStartLabel();
     }
 
     [Fact]
@@ -18,7 +19,7 @@ public class SimuratorTests
     {
         WriteMM(100, 0x8100);
         InitMainMemory();
-        Assert.Equal((Normal, true), (Assemble("; sum\n START GO\nC DS 2\nA DC 32767\nB DC 1\nGO LD GR1,A\n ADDA GR1,B\n ST GR1,C\n RET\n"), IsValidStartLabel()));
+        Assert.True(Assemble("; sum\n START GO\nC DS 2\nA DC 32767\nB DC 1\nGO LD GR1,A\n ADDA GR1,B\n ST GR1,C\n RET\n"));
         InitReg(GetDefAddr());
         SetSP(1);
         for (int i = 0; i < 4; i++)
@@ -36,8 +37,9 @@ public class SimuratorTests
     [Fact]
     public void RefusedSources()
     {
-        Assert.Equal((Illegal, Illegal, Illegal), (C2Asm("missing.cas"), Assemble(" JUMP 0\n"), Assemble(" LD GR1,X\n")));
-        Assert.Equal((Normal, false), (Assemble(" START X\n"), IsValidStartLabel()));
+        Assert.Equal((false, false, false, true), (Assemble(" JUMP 0\n"), Assemble(" LD GR1,X\n"), Assemble(" START X\n"), Assemble(" RET\n")));
+        C2Asm("missing.cas");
+        Assert.False(IsValidStartLabel());
     }
 
     [Fact]
