@@ -57,6 +57,7 @@ namespace Comet2
         public static extern void SetFR(int of, int sf, int zf);
 
         [DllImport("comet2.dll", EntryPoint = "?is_valid_start_label@@YA_NXZ")]
+        [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool IsValidStartLabel();
 
         [DllImport("comet2.dll", EntryPoint = "?get_defaddr@@YAHXZ")]

@@ -31,7 +31,7 @@ void set_gr(int n, int v) __asm__("?set_gr@@YAXHH@Z") { gr[n] = v; }
 void set_sp(int v) __asm__("?set_sp@@YAXH@Z") { sp = v; }
 void set_pr(int v) __asm__("?set_pr@@YAXH@Z") { pr = v; }
 void set_fr(int o, int s, int z) __asm__("?set_fr@@YAXHHH@Z") { fr = o * 4 + s * 2 + z; }
-int is_valid_start_label(void) __asm__("?is_valid_start_label@@YA_NXZ") { return defaddr >= 0; }
+_Bool is_valid_start_label(void) __asm__("?is_valid_start_label@@YA_NXZ") { return defaddr >= 0; }
 int get_defaddr(void) __asm__("?get_defaddr@@YAHXZ") { return defaddr; }
 int signext(int n) __asm__("?signext@@YAHH@Z") { return (short)n; }
 void write_mm(int a, int d) __asm__("?write_mm@@YAXHH@Z") { mm[a] = d; }

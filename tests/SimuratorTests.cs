@@ -3,7 +3,6 @@ using Xunit;
 using static Comet2.Simurator;
 using static System.Runtime.InteropServices.Marshal;
 
-// One class, as the tests share the native state.
 public class SimuratorTests
 {
     static bool Assemble(string source)
