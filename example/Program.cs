@@ -21,7 +21,7 @@ namespace Comet2
                 DisAsm(GetPR());
                 text = Marshal.PtrToStringAnsi(GetDALine());
                 SimOne();
-                Console.WriteLine($"{text,-14} GR1={SimNext(GetGR(1))} FR={GetFR()}");
+                Console.WriteLine($"{text,-14} GR1={SignExt(GetGR(1))} FR={GetFR()}");
             }
         }
     }

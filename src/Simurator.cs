@@ -64,7 +64,7 @@ namespace Comet2
         public static extern int GetDefAddr();
 
         [DllImport("comet2.dll", EntryPoint = "?signext@@YAHH@Z")]
-        public static extern int SimNext(int n);
+        public static extern int SignExt(int n);
 
         [DllImport("comet2.dll", EntryPoint = "?simone@@YAHXZ")]
         public static extern int SimOne();

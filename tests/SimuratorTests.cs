@@ -23,7 +23,7 @@ public class SimuratorTests
         SetSP(1);
         for (int i = 0; i < 4; i++)
             SimOne();
-        Assert.Equal((0x8000, -32768, 6, 0, 2), (GetGR(1), SimNext(ReadMM(0)), GetFR(), GetPR(), GetSP()));
+        Assert.Equal((0x8000, -32768, 6, 0, 2), (GetGR(1), SignExt(ReadMM(0)), GetFR(), GetPR(), GetSP()));
         SetPR(100);
         Assert.Equal((Illegal, 100), (SimOne(), GetPR()));
         InitPage(0);
